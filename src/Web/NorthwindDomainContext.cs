@@ -33,18 +33,15 @@ namespace SilverlightApplication1.Web
         public NorthwindDomainContext() : 
                 this(new WebDomainClient<INorthwindDomainServiceContract>(new System.Uri("SilverlightApplication1-Web-NorthwindDomainService.svc", System.UriKind.Relative)))
         {
-            OnCreated();
         }
     
         public NorthwindDomainContext(System.Uri serviceUri) : 
                 this(new WebDomainClient<INorthwindDomainServiceContract>(serviceUri))
         {
-            OnCreated();
         }
     
         /// <summary>
-        /// All constructors funnel through here, but the other two also call OnCreated themselves,
-        /// so a partial OnCreated body runs twice for them.
+        /// All constructors funnel through here, so a partial OnCreated body runs once a construction.
         /// </summary>
         public NorthwindDomainContext(DomainClient domainClient) : 
                 base(domainClient)
