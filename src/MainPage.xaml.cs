@@ -35,7 +35,7 @@ namespace SilverlightApplication1
                 // filter on the server before skipping to the requested window of rows.
                 context.Load(query.IncludeTotalCount(true)
                                 .Sort(view.SortDescriptors)
-                                .Where((Telerik.Windows.Data.FilterDescriptorCollection)(view.FilterDescriptors))
+                                .Where(view.FilterDescriptors)
                                 .Skip(e.StartIndex)
                                 .Take(e.ItemCount))
                 .Completed += (sender, args) =>
