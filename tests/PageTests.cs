@@ -93,7 +93,7 @@ public class PageTests
     {
         app.Start(new Uri(Service));
         app.Run();
-        return (VirtualQueryableCollectionView)((FrameworkElement)app.RootVisual).DataContext;
+        return (VirtualQueryableCollectionView)app.RootVisual.DataContext;
     }
 
     private static string Rows(VirtualQueryableCollectionView view, int start)
